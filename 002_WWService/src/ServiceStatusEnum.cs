@@ -1,0 +1,14 @@
+namespace WWService
+{
+
+    enum ServiceStatusEnum
+    {
+        Initialize,
+        Listen,
+        Connected,
+        OnError,
+        Stopped,
+        Disconnected
+    }
+
+}

@@ -1,0 +1,16 @@
+namespace WWService
+{
+    
+    public enum TransacStatus { 
+        Waiting, 
+        OnTerminal, 
+        Ok, 
+        Error, 
+        OkMsg , 
+        Cancelled ,
+        Initialize, 
+        TerminalDisconnected, 
+        TerminalReconnected
+    }
+
+}

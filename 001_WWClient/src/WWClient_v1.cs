@@ -197,7 +197,7 @@ namespace WWClient
                     if (NewEndpoint.Contains("?wsdl"))
                         NewEndpoint = NewEndpoint.Replace("?wsdl", "WWService/?wsdl");
                     else
-                        NewEndpoint += "/WWService/";
+                        NewEndpoint = NewEndpoint.TrimEnd('/') + "/WWService/";
                 }
                 Log("Try to use BasicHttpBinding on "+ NewEndpoint);
                 LoadBindingException = ex;

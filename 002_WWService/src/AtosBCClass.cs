@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using CTEPDotNetLib;
+using Transactions = CTEPDotNetLib.Transactions;
 using System.IO;
 using System.Diagnostics;
 using WWTransac;

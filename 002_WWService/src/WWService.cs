@@ -1,4 +1,3 @@
-using CTEP02Lib;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -72,7 +71,6 @@ namespace WWService
 
                     smd.HttpGetEnabled = true;
 
-                    smd.MetadataExporter.PolicyVersion = PolicyVersion.Policy15;
                     serviceHost.Description.Behaviors.Add(smd);
 
                     // Add MEX endpoint

@@ -1,4 +1,3 @@
-using CTEP02Lib;
 using System;
 using System.Threading;
 

@@ -162,6 +162,7 @@ namespace WWClient
                 // quickly.
                 request.Timeout = 5000;
                 System.Net.WebResponse response = request.GetResponse();
+                response.Close();
             }
             catch (Exception ex)
             {

@@ -25,6 +25,7 @@ namespace WWView
         /// </summary>
         private bool IsOnRefreshTimer_Elapsed = false;
         private BindingSource TerminalSource = new BindingSource();
+        private ProcessStatusServiceClass StatusService;
 
         private System.ComponentModel.IContainer components = null;
         private System.Windows.Forms.TabControl PanelContainer;
@@ -189,6 +190,8 @@ namespace WWView
             // when the first tick calls Invoke.
             RefreshTimer.Start();
             StatusService_StatusChange(Program.WWService, null);
+            StatusService = new ProcessStatusServiceClass();
+            StatusService.StatusChange += StatusService_StatusChange;
         }
         private delegate void ChangeStatusServiceText(string pText, Color pColor);
 
@@ -280,7 +283,7 @@ namespace WWView
         {
 
             RefreshTimer.Close();
-
+            StatusService.Stop();
         }
 
         private void b_TerminalAdd_Click(object sender, EventArgs e)

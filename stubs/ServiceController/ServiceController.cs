@@ -49,7 +49,7 @@ namespace System.ServiceProcess
 
         public static ServiceController[] GetServices()
         {
-            string folder = Path.GetDirectoryName(typeof(ServiceController).Assembly.Location);
+            string folder = Path.GetDirectoryName(new Uri(typeof(ServiceController).Assembly.CodeBase).LocalPath);
             List<ServiceController> services = new List<ServiceController>();
             foreach (string line in File.ReadAllLines(Path.Combine(folder, "services.list")))
             {

@@ -1,7 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Sockets;
+using System.ServiceProcess;
+using System.Text.RegularExpressions;
 using WWClient;
 using WWTransac;
 using Xunit;
@@ -35,6 +38,35 @@ namespace WWTests
             Assert.Contains("6101*Desk", Client.GetPortListened());
             Assert.Contains("6102*Spare", Client.GetPortListened());
             Assert.Contains("Host open", Fixture.Service.EventLog());
+        }
+
+        /// <summary>A host that cannot open fails the start, and port.list stays as it was.</summary>
+        [Fact]
+        public void Start_WithItsWcfPortTaken_Fails_AndKeepsPortList()
+        {
+            ServiceRun service = Fixture.Service;
+            service.Stop();
+            string portList = Path.Combine(ServiceRun.Dir, "port.list");
+            string saved = File.ReadAllText(portList);
+            int closed = Regex.Matches(service.EventLog(), "Service Closed").Count;
+            TcpListener taken = new TcpListener(IPAddress.Any, 6127);
+            taken.Start();
+            try
+            {
+                service.Controller.Start();
+                Wait.Until(() => Regex.Matches(service.EventLog(), "Service Closed").Count, n => n > closed);
+                Wait.Until(() => { service.Controller.Refresh(); return service.Controller.Status; }, s => s == ServiceControllerStatus.Stopped);
+                Assert.Equal(saved, File.ReadAllText(portList));
+            }
+            finally
+            {
+                taken.Stop();
+                service.Dispose(); // stops it, if the failed start left it running
+                File.WriteAllText(portList, saved);
+                service.Controller.Start();
+                Wait.Until(() => { using (new TcpClient("127.0.0.1", 6101)) return true; }, ok => ok);
+                Fixture.ConnectTerminal();
+            }
         }
 
         [Fact]
@@ -98,6 +130,25 @@ namespace WWTests
             Assert.Equal(12.5, result.AuthorizedAmount);
             Assert.Contains("Sale " + id, result.CustomerTicket);
             Assert.NotNull(result.TransacTerminate);
+        }
+
+        /// <summary>
+        /// The terminal leaves while its sale waits to be sent: the sale ends in Error. A terminal
+        /// back at once (ConnectTerminal) is connected again.
+        /// </summary>
+        [Fact]
+        public void CardSale_TerminalGoneBeforeSend_EndsInError()
+        {
+            Fixture.ConnectTerminal(); // a new connection: the next sale waits 10 s before it is sent
+            string id = Client.NewTransac(4, "T6101", "").Description;
+            Wait.Until(() => Client.GetTransacStatus(id).Status, s => s == "OnTerminal");
+            Fixture.Terminal.Dispose();
+            try
+            {
+                StatusReponseClass end = Wait.Until(() => Client.GetTransacStatus(id), s => s.Status == "Error");
+                Assert.StartsWith("Transaction failed", end.Description);
+            }
+            finally { Fixture.ConnectTerminal(); }
         }
 
         [Fact]

@@ -172,6 +172,9 @@ namespace WWService
             oTerminal = terminal;            
             Log("Terminal Connected");
             TerminalConnected = true;
+            // ServiceStart sets Connected only while it waits, and a terminal back within a second of
+            // its disconnection comes before ListenService runs it again.
+            ServiceStatus = ServiceStatusEnum.Connected;
             if (ActualTransac != null )
             {
                 ActualTransac.SetStatus(TransacStatus.TerminalReconnected);
@@ -296,6 +299,9 @@ namespace WWService
                 } catch (Exception ex)
                 {
                     LogError("Transaction failed " + ex.Message + " trace : " + ex.StackTrace);
+                    pTransac.SetStatus(TransacStatus.Error);
+                    pTransac.Message = "Transaction failed " + ex.Message;
+                    ActualTransac = null;
                 }
 
                 TimePassLastTransaction.Restart();
@@ -324,8 +330,8 @@ namespace WWService
             else
             {
                 ActualTransac.SetStatus(TransacStatus.Ok);
-                String cLog = "Sale transaction " + result.merchantText() + " succeed: {{\r\n";
-                cLog += string.Format("t{0}\r\n", result.timeStamp());
+                String cLog = "Sale transaction " + result.merchantText() + " succeed: {\r\n";
+                cLog += string.Format("\t{0}\r\n", result.timeStamp());
                 cLog += string.Format("\tBackup mode: {0}\r\n", result.isBackupMode());
                 cLog += string.Format("\tauthorized amount: {0}\r\n", result.authorizedAmount());
                 cLog += "\tauthorization code: " + result.authorizationCode() + "\r\n";
@@ -349,7 +355,7 @@ namespace WWService
         public  void executeCardInfoTransaction(bool withSale)
         {
             Log("Send Card Info transaction");
-            Transactions.Retail.CardInfoOption option = withSale ? CTEPDotNetLib.Transactions.Retail.CardInfoOption.WITHOUT_SALE : CTEPDotNetLib.Transactions.Retail.CardInfoOption.WITH_SALE;
+            Transactions.Retail.CardInfoOption option = withSale ? CTEPDotNetLib.Transactions.Retail.CardInfoOption.WITH_SALE : CTEPDotNetLib.Transactions.Retail.CardInfoOption.WITHOUT_SALE;
             int timeout = 30;
             CTEPDotNetLib.Transactions.Retail.RequestCardInfoTransaction
                 .send(oTerminal, option, timeout, OnCardInfoResult);

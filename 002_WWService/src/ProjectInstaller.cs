@@ -70,18 +70,21 @@ namespace WWService
                     sc.Start();
                 try
                 {
-                    DirectoryInfo dInfo = new DirectoryInfo(cPath);
-                    DirectorySecurity dSecurity = dInfo.GetAccessControl();
+                    // Users may write the client's debug log, and nothing else in this folder of
+                    // programs run as LocalSystem.
+                    FileInfo dInfo = new FileInfo(cPath + "\\WWClientDebug.txt");
+                    if (!dInfo.Exists) dInfo.Create().Close();
+                    FileSecurity dSecurity = dInfo.GetAccessControl();
                     dSecurity.AddAccessRule(new FileSystemAccessRule(@"\users",
                                                                     FileSystemRights.Write,
                                                                     AccessControlType.Allow));
                     dSecurity.AddAccessRule(new FileSystemAccessRule(@"\users",
                                                                 FileSystemRights.Modify,
                                                                 AccessControlType.Allow));
-                    Directory.SetAccessControl(cPath, dSecurity);
+                    dInfo.SetAccessControl(dSecurity);
                 }
                 catch (Exception ex) {
-                    System.IO.File.AppendAllText(cPath + "\\Installerror.log", "Error to set right for users group into install dir : " + ex.Message);
+                    System.IO.File.AppendAllText(cPath + "\\Installerror.log", "Error to set right for users group on the client debug log : " + ex.Message);
                 }
 
                 if (File.Exists(cPath + @"\WWView.exe"))

@@ -71,7 +71,8 @@ namespace WWService
 
                     smd.HttpGetEnabled = true;
 
-                    serviceHost.Description.Behaviors.Add(smd);
+                    if (!serviceHost.Description.Behaviors.Contains(smd))
+                        serviceHost.Description.Behaviors.Add(smd);
 
                     // Add MEX endpoint
                     serviceHost.AddServiceEndpoint(
@@ -101,7 +102,7 @@ namespace WWService
                 string ss = "";
                 for (int i = 0; i < serviceHost.BaseAddresses.Count; i++)
                 {
-                    ss = (string.IsNullOrEmpty(ss) ? "" : "\n") + serviceHost.BaseAddresses[i].ToString();
+                    ss += (string.IsNullOrEmpty(ss) ? "" : "\n") + serviceHost.BaseAddresses[i].ToString();
                 }
                 WriteInfoLog("Service listen Adress : " + ss, 1);
 
@@ -117,6 +118,7 @@ namespace WWService
                 Running = false;
                 WriteErrorLog(ex.Message + "\n\n" + ex.StackTrace + "\n\n" + ex.Data, 666);
                 OnStop();
+                throw;
             }
         }
 
@@ -159,7 +161,7 @@ namespace WWService
                     if (int.TryParse(Listen, out ListenPort))
                     {
                         WriteInfoLog("Add Listen " + ListenPort + " : " + Des, ListenPort);
-                        TerminalList.Add(new PortListenerClass(ListenPort, Des));
+                        lock (TerminalList) TerminalList.Add(new PortListenerClass(ListenPort, Des));
                     }
                 }
             }
@@ -188,12 +190,15 @@ namespace WWService
             {
                 try
                 {
-                    foreach (var Terminal in TerminalList)
+                    PortListenerClass[] Terminals;
+                    lock (TerminalList) Terminals = TerminalList.ToArray();
+                    foreach (var Terminal in Terminals)
                     {
                         if (Terminal.TerminalWaitingTransaction() && Terminal.TerminalConnected())
                         {
                             //we get one transaction waitng
-                            TransacClass TR = TransacList.Find(x => x.GetStatus() == TransacStatus.Waiting && x.Terminal == Terminal.GetTerminalIdentifier());
+                            TransacClass TR;
+                            lock (TransacList) TR = TransacList.Find(x => x.GetStatus() == TransacStatus.Waiting && x.Terminal == Terminal.GetTerminalIdentifier());
                             if (TR != null) Terminal.SendTransactionToTerminal(TR);
 
                         }
@@ -246,7 +251,10 @@ namespace WWService
             if (serviceHost != null)
                 serviceHost.Close();
 
-            CreatePortFile();
+            // ThreadProcess is set once TerminalInit has loaded port.list: before that, the list
+            // would be saved empty or partial.
+            if (ThreadProcess != null)
+                CreatePortFile();
 
 
             WriteInfoLog("Service Closed", 1);
@@ -272,10 +280,11 @@ namespace WWService
             {
                 StringBuilder sb = new StringBuilder();
                 string fileList = Program.InstallDir + "port.list";
-                foreach (PortListenerClass lPort in TerminalList)
-                {
-                    sb.AppendLine(lPort.Port + "*" + lPort.Description);
-                }
+                lock (TerminalList)
+                    foreach (PortListenerClass lPort in TerminalList)
+                    {
+                        sb.AppendLine(lPort.Port + "*" + lPort.Description);
+                    }
                 System.IO.File.WriteAllText(fileList, sb.ToString());
                 WWService.WriteInfoLog("Port Save in " + fileList + "\n\n" + sb.ToString(),1);
                 return true;
@@ -341,29 +350,36 @@ namespace WWService
         public void RemoveTerminal(int pPort)
 
         {
-            PortListenerClass Terminal = WWService.TerminalList.Find(x => x.Port == pPort);
+            if (!CalledFromThisComputer()) return;
+            PortListenerClass Terminal;
+            lock (WWService.TerminalList) Terminal = WWService.TerminalList.Find(x => x.Port == pPort);
             if (Terminal != null && (Terminal.GetStatus() == "Listen" || Terminal.GetStatus()=="OnError"))
             {
                 Terminal.ServiceStop();
-                WWService.TerminalList.Remove(Terminal);
+                lock (WWService.TerminalList) WWService.TerminalList.Remove(Terminal);
                 WWService.WriteInfoLog(pPort +" is removed", pPort);
             }
         }
 
         public string AddTerminal(int pPort, string pDescription)
         {
+            if (!CalledFromThisComputer()) return "Terminals can be added from this computer only";
             if (pPort < 0 || pPort > 65535) return "Port is out of range";
-            PortListenerClass Terminal = WWService.TerminalList.Find(x => x.Port == pPort);
-            if (Terminal != null) return "Port " + pPort + " already exist for listen banksys terminal";
+            lock (WWService.TerminalList)
+            {
+                PortListenerClass Terminal = WWService.TerminalList.Find(x => x.Port == pPort);
+                if (Terminal != null) return "Port " + pPort + " already exist for listen banksys terminal";
 
-            WWService.TerminalList.Add(new PortListenerClass(pPort, pDescription));
+                WWService.TerminalList.Add(new PortListenerClass(pPort, pDescription));
+            }
             WWService.CreatePortFile();
             return "OK";
         }
 
         public string GetTerminalList()
         {
-            PortListenerClass[] TerminalArray = WWService.TerminalList.ToArray();
+            PortListenerClass[] TerminalArray;
+            lock (WWService.TerminalList) TerminalArray = WWService.TerminalList.ToArray();
 
             StringBuilder sb = new StringBuilder();
 
@@ -376,7 +392,8 @@ namespace WWService
 
         public string[] GetAllTerminalInfo()
         {
-            PortListenerClass[] TerminalArray = WWService.TerminalList.ToArray();
+            PortListenerClass[] TerminalArray;
+            lock (WWService.TerminalList) TerminalArray = WWService.TerminalList.ToArray();
             List<string> obj = new List<string>();
             for (int i = 0; i < TerminalArray.Length; i++)
             {
@@ -402,7 +419,8 @@ namespace WWService
             RemoteEndpointMessageProperty endpoint = prop[RemoteEndpointMessageProperty.Name] as RemoteEndpointMessageProperty;
             String ClientAddress = endpoint.Address;
             WWService.WriteInfoLog("NewVoucherTransac receive by " + ClientAddress + " for terminal '" + pTerminal + "' Voucher Type = '" + pType + "' Amount " + pValue + " Ticket Expression '" + pTicketText + "'", 6127);
-            PortListenerClass Terminal = WWService.TerminalList.Find(x => x.GetTerminalIdentifier() == pTerminal);
+            PortListenerClass Terminal;
+            lock (WWService.TerminalList) Terminal = WWService.TerminalList.Find(x => x.GetTerminalIdentifier() == pTerminal);
             if (Terminal == null)
             {
                 res.StatusCode = -1;
@@ -422,7 +440,7 @@ namespace WWService
             //Add transaction;
             TransacVoucherClass tr;
             tr = new TransacVoucherClass(ClientAddress, pValue, pTerminal, pTicketText,pType);
-            WWService.TransacList.Add(tr);
+            lock (WWService.TransacList) WWService.TransacList.Add(tr);
 
             res.StatusCode = 1;
             res.Status = "OK";
@@ -441,7 +459,8 @@ namespace WWService
             RemoteEndpointMessageProperty endpoint = prop[RemoteEndpointMessageProperty.Name] as RemoteEndpointMessageProperty;
             String ClientAddress = endpoint.Address;
             WWService.WriteInfoLog("NewTransac receive by " + ClientAddress +" for terminal '"+ pTerminal +"' Amount " + pValue + " Ticket Expression '" + pTicketText + "'", 6127);
-            PortListenerClass Terminal = WWService.TerminalList.Find(x => x.GetTerminalIdentifier() == pTerminal);
+            PortListenerClass Terminal;
+            lock (WWService.TerminalList) Terminal = WWService.TerminalList.Find(x => x.GetTerminalIdentifier() == pTerminal);
             if (Terminal == null)
             {
                 res.StatusCode = -1;
@@ -469,7 +488,7 @@ namespace WWService
             //Add transaction;
             TransacClass tr;
             tr = new TransacClass(ClientAddress, pValue, pTerminal, pTicketText);
-            WWService.TransacList.Add(tr);
+            lock (WWService.TransacList) WWService.TransacList.Add(tr);
   
             res.StatusCode = 1;
             res.Status = "OK";
@@ -485,7 +504,8 @@ namespace WWService
         public string RemoveTransac(string pID)
         {
             WWTransac.StatusReponseClass res = new WWTransac.StatusReponseClass();
-            TransacClass tr = WWService.TransacList.Find(x => x.Id.ToString() == pID);
+            TransacClass tr;
+            lock (WWService.TransacList) tr = WWService.TransacList.Find(x => x.Id.ToString() == pID);
             if (tr == null)
             {
                 res.StatusCode = -2;
@@ -523,7 +543,8 @@ namespace WWService
         public string GetTransacStatus(string pID)
         {
             WWTransac.StatusReponseClass res = new WWTransac.StatusReponseClass();
-            TransacClass tr = WWService.TransacList.Find(x => x.Id.ToString() == pID);
+            TransacClass tr;
+            lock (WWService.TransacList) tr = WWService.TransacList.Find(x => x.Id.ToString() == pID);
             if (tr == null)
             {
                 res.StatusCode = -2;
@@ -589,7 +610,8 @@ namespace WWService
 
         public string GetLastTransaction(string pTerminal)
         {
-            PortListenerClass Terminal = WWService.TerminalList.Find(x => x.GetTerminalIdentifier() == pTerminal);
+            PortListenerClass Terminal;
+            lock (WWService.TerminalList) Terminal = WWService.TerminalList.Find(x => x.GetTerminalIdentifier() == pTerminal);
             if (Terminal != null)
             {
                 try
@@ -624,7 +646,8 @@ namespace WWService
         public string[] GetPortListened()
         {
             List<string> Raw = new List<string>();
-            PortListenerClass[] lists = WWService.TerminalList.ToArray();
+            PortListenerClass[] lists;
+            lock (WWService.TerminalList) lists = WWService.TerminalList.ToArray();
 
             foreach (PortListenerClass lPort in lists)
             {
@@ -638,7 +661,7 @@ namespace WWService
         {
             PortListenerClass res = null;
             List<string> info = new List<string>();
-            res = WWService.TerminalList.Find(x => x.Port == pPort);
+            lock (WWService.TerminalList) res = WWService.TerminalList.Find(x => x.Port == pPort);
             if (res == null)
             {
                 info.Add("No listened");
@@ -670,6 +693,7 @@ namespace WWService
         public string[] GetTransactionList()
         {
             List<string> list = new List<string>();
+            lock (WWService.TransacList)
             foreach (TransacClass Tr in WWService.TransacList)
             {
                 list.Add(Tr.Id.ToString());
@@ -679,7 +703,8 @@ namespace WWService
 
         public string GetTransactionReponse(string pID)
         {
-            TransacClass Tr = WWService.TransacList.Find(x => x.Id.ToString() == pID);
+            TransacClass Tr;
+            lock (WWService.TransacList) Tr = WWService.TransacList.Find(x => x.Id.ToString() == pID);
             if (Tr != null)
             {
                 return WWTransac.Serializing.SerializeObject(Tr.GetTransactionReponse());
@@ -690,7 +715,8 @@ namespace WWService
         public string[] GetTransactionInfo(string pID)
         {
 
-            TransacClass Tr = WWService.TransacList.Find(x => x.Id.ToString() == pID);
+            TransacClass Tr;
+            lock (WWService.TransacList) Tr = WWService.TransacList.Find(x => x.Id.ToString() == pID);
             if (Tr != null)
             {
                 return new string[] { Tr.TransacReceived.ToString(), Tr.GetStatus().ToString(), Tr.Amount.ToString(), Tr.Terminal.ToString(),  Tr.Client };
@@ -698,6 +724,11 @@ namespace WWService
             else return new string[] { };
         }
 
-
+        // Terminals are added and removed from this computer only, as WWView does on 127.0.0.1.
+        private static bool CalledFromThisComputer()
+        {
+            RemoteEndpointMessageProperty endpoint = OperationContext.Current.IncomingMessageProperties[RemoteEndpointMessageProperty.Name] as RemoteEndpointMessageProperty;
+            return System.Net.IPAddress.IsLoopback(System.Net.IPAddress.Parse(endpoint.Address));
+        }
     }
 }

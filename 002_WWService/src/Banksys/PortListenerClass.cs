@@ -22,6 +22,7 @@ namespace WWService.Banksys
             this.Description = pDescription;
             this._Port = pPort;
             this.Running = true;
+            Banksys = new AtosBCClass(this.Port);
             Listener = new Thread(new ThreadStart(this.Process));
             Listener.Start();
         }
@@ -101,7 +102,6 @@ namespace WWService.Banksys
         void Process()
         {
 
-            Banksys = new AtosBCClass(this.Port);
             while (this.Running)
             {
                 this.Banksys.ListenService();

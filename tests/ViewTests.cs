@@ -148,7 +148,10 @@ namespace WWTests
             Wait.Until(() => File.ReadAllText(output), text => text.Contains("Host open"));
         }
 
-        /// <summary>Stop saves port.list and closes the host; Start brings the service back.</summary>
+        /// <summary>
+        /// Stop saves port.list and closes the host; Start brings the service back, also to a window
+        /// whose client was made while the service was stopped.
+        /// </summary>
         [Fact]
         public void ServiceButton_StopsAndStartsTheService()
         {
@@ -163,6 +166,7 @@ namespace WWTests
             Assert.Contains("Service Closed", Service.Service.EventLog());
             Assert.ThrowsAny<Exception>(() => Service.Service.Client.ServiceVersion());
             Thread.Sleep(1500); // the stand-in ends the process, and its listeners, once OnStop is done
+            Program.WcfClient = new WWClient.WWComClass("http://127.0.0.1:6127/"); // as Main leaves it, opened on a stopped service
 
             View.OnUi(() => { View.Find<Button>(View.Form, "bServiceAction").PerformClick(); return 0; });
             Wait.Until(status, t => t.EndsWith(") Running"), 60);

@@ -228,6 +228,9 @@ namespace WWView
             {
                 case "Running":
                     IsServiceRunning = true;
+                    // A client made while the service was stopped never became active: make it again.
+                    if (!Program.WcfClient.IsActive)
+                        Program.WcfClient = new WWClient.WWComClass("http://127.0.0.1:6127/");
                     StatusText = S.DisplayName + " (" + Program.WcfClient.ServiceVersion() + ") " + S.Status.ToString();
                     colorText = Color.FromKnownColor(KnownColor.GreenYellow);
                     break;

@@ -40,7 +40,6 @@ namespace WWView
             // Under Mono, HttpWebRequest resumes its awaits on the captured context: with the
             // WinForms one installed, a WCF call made on the UI thread waits on itself forever.
             WindowsFormsSynchronizationContext.AutoInstall = false;
-            debugMode = true;
 
             // If the client cannot be constructed, a message is shown and the program exits before
             // any window opens.

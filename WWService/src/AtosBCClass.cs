@@ -56,7 +56,7 @@ namespace WWService
 
         private Service service = null;
         private string cGetMerchantRef = "";
-        private byte saleSystemActionIdentifierNexLastByte = 0;
+        private byte saleSystemActionIdentifierNextLastByte = 0;
 
 
         private Terminal oTerminal = null;
@@ -270,7 +270,7 @@ namespace WWService
                     System.Threading.Thread.Sleep(1000);
                 }
 
-                pTransac.ActionIdentifier = getNexSaleSystemActionIdentifier();
+                pTransac.ActionIdentifier = getNextSaleSystemActionIdentifier();
 
                 if (string.IsNullOrEmpty( pTransac.TicketMessage))
                     pTransac.TicketMessage = pTransac.Id.ToString();
@@ -313,10 +313,10 @@ namespace WWService
 
 
 
-        private Transactions.Retail.SaleSystemActionIdentifier getNexSaleSystemActionIdentifier()
+        private Transactions.Retail.SaleSystemActionIdentifier getNextSaleSystemActionIdentifier()
         {
-            Transactions.Retail.SaleSystemActionIdentifier ActionId = new Transactions.Retail.SaleSystemActionIdentifier(1, 2, 3, saleSystemActionIdentifierNexLastByte);
-            saleSystemActionIdentifierNexLastByte ++;
+            Transactions.Retail.SaleSystemActionIdentifier ActionId = new Transactions.Retail.SaleSystemActionIdentifier(1, 2, 3, saleSystemActionIdentifierNextLastByte);
+            saleSystemActionIdentifierNextLastByte ++;
             return ActionId;
         }
 

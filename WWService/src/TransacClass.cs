@@ -13,7 +13,7 @@ namespace WWService
         public String Message { get; set; }
         public String Terminal { get; }
         public DateTime? TransacReceived { get; private set; }
-        public DateTime? TranscacTerminate { get; private set; }
+        public DateTime? TransacTerminate { get; private set; }
         public CTEPDotNetLib.Transactions.Retail.SaleResult TerminalResultInfo { get; internal set; }
 
         public CTEPDotNetLib.Transactions.Retail.SaleSystemActionIdentifier ActionIdentifier { get; internal set; }
@@ -69,7 +69,7 @@ namespace WWService
             Status = pNewStatus;
             WWService.WriteInfoLog(Id.ToString() + " Change Status to " + pNewStatus.ToString(), 10);
             if (pNewStatus == TransacStatus.Ok || pNewStatus == TransacStatus.OkMsg || pNewStatus == TransacStatus.Error)
-                TranscacTerminate = DateTime.Now;
+                TransacTerminate = DateTime.Now;
         }
 
         internal void SetBanksysTransaction(SaleResult pSaleResult)
@@ -90,7 +90,7 @@ namespace WWService
         {
             TransactionReponseClass TTerminalResult = new TransactionReponseClass();
             TTerminalResult.TransacReceived = TransacReceived;
-            TTerminalResult.TransacTerminate = TranscacTerminate;
+            TTerminalResult.TransacTerminate = TransacTerminate;
 
 
             if (Status == TransacStatus.Error)

@@ -616,7 +616,7 @@ namespace WWService
             {
                 try
                 {
-                    TransacClass TRan = Terminal.GetLastTranscation();
+                    TransacClass TRan = Terminal.GetLastTransaction();
 
                     WWTransac.TransactionReponseClass ser = new WWTransac.TransactionReponseClass();
                     ser.AcquiredId = TRan.TerminalResultInfo.acquirerId();
@@ -631,7 +631,7 @@ namespace WWService
                     ser.SignatureRequired = TRan.TerminalResultInfo.signatureRequired();
                     ser.State = TRan.GetStatus().ToString();
                     ser.TransacReceived = TRan.TransacReceived;
-                    ser.TransacTerminate = TRan.TranscacTerminate;
+                    ser.TransacTerminate = TRan.TransacTerminate;
                     return WWTransac.Serializing.SerializeObject(ser);
                 }
                 catch (Exception ex)

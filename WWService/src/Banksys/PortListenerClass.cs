@@ -68,7 +68,7 @@ namespace WWService.Banksys
             return Banksys.GetActualTransaction();
         }
 
-        public TransacClass GetLastTranscation()
+        public TransacClass GetLastTransaction()
         {
             Banksys.GetLastTransaction();
             System.Diagnostics.Stopwatch sw = new System.Diagnostics.Stopwatch();

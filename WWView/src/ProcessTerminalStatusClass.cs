@@ -72,8 +72,8 @@ namespace WWView
             
                 DataRow row;
                 DataRow[] LId;
-                string[] terminals = Program.WcfClient.GetTransactionList();
-                foreach (string Id in terminals)
+                string[] transactions = Program.WcfClient.GetTransactionList();
+                foreach (string Id in transactions)
                 {
 
                     // Single quotes are doubled for the Select filter, so "a'b" becomes 'a''b'. A
@@ -131,14 +131,14 @@ namespace WWView
 
                 // Status entry [0] drives the row colour in MainForm. Missing entries [1] and [2]
                 // become empty strings.
-                string[] Port = Program.WcfClient.GetPortStatus(Id);
-                row["Terminal"] = Port[0];
-                if (Port.Length > 1)
-                    row["Status"] = Port[1];
+                string[] PortStatus = Program.WcfClient.GetPortStatus(Id);
+                row["Terminal"] = PortStatus[0];
+                if (PortStatus.Length > 1)
+                    row["Status"] = PortStatus[1];
                 else
                     row["Status"] = "";
-                if (Port.Length > 2)
-                    row["Information"] = Port[2];
+                if (PortStatus.Length > 2)
+                    row["Information"] = PortStatus[2];
                 else
                     row["Information"] = "";
 

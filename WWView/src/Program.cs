@@ -99,10 +99,10 @@ namespace WWView
         {
             DataRow row;
             DataRow[] LId;
-            string[] terminals = WcfClient.GetTransactionList();
+            string[] transactions = WcfClient.GetTransactionList();
             lock (TransacData)
             {
-                foreach (string Id in terminals)
+                foreach (string Id in transactions)
                 {
 
                     LId = TransacData.Select("Id = '" + (Id ?? "").Replace("'", "''") + "'");
@@ -165,14 +165,14 @@ namespace WWView
                 else
                     row = LId[0];
 
-                string[] Port = WcfClient.GetPortStatus(int.Parse(Id));
-                row["Terminal"] = Port[0];
-                if (Port.Length > 1)
-                    row["Status"] = Port[1];
+                string[] PortStatus = WcfClient.GetPortStatus(int.Parse(Id));
+                row["Terminal"] = PortStatus[0];
+                if (PortStatus.Length > 1)
+                    row["Status"] = PortStatus[1];
                 else
                     row["Status"] = "";
-                if (Port.Length > 2)
-                    row["Information"] = Port[2];
+                if (PortStatus.Length > 2)
+                    row["Information"] = PortStatus[2];
                 else
                     row["Information"] = "";
 

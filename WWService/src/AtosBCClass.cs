@@ -69,7 +69,6 @@ namespace WWService
             ServiceStatus = ServiceStatusEnum.Initialize;
             ListenPort = pPort;
             service = new Service(ListenPort, this,this);
-            string cCommon = Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments);
             if ( File.Exists(Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments) + "\\certification.txt"))
             {
                 service.enableCertificationMode(Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments) + "\\", "selfcertification.txt");

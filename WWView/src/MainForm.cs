@@ -338,7 +338,6 @@ namespace WWView
         /// </summary>
         private void Grid_DataError(object sender, DataGridViewDataErrorEventArgs e)
         {
-            DataGridView L = (DataGridView)sender;
         }
 
         /// <summary>
